@@ -1,0 +1,202 @@
+using System.Collections.Generic;
+
+namespace Deforma.Domain
+{
+    public class TetrahedronFiniteElementSystem : FiniteElementSystem
+    {
+        private int _numOfNodesX;
+        private int _numOfNodesY;
+        private int _numOfNodesZ;
+
+        public TetrahedronFiniteElementSystem(Vector positionSystem, int numOfNodesX, int numOfNodesY, int numOfNodesZ, float nodeDistance,
+            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+        {
+            SystemNodes = CreateNodes(positionSystem, numOfNodesX, numOfNodesY, numOfNodesZ, nodeDistance);
+            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, numOfNodesZ, stiffnesFactor, elasticity,
+                dampingFactor, elementMass);
+            _numOfNodesX = numOfNodesX;
+            _numOfNodesY = numOfNodesY;
+            _numOfNodesZ = numOfNodesZ;
+            ListPolygonData = GeneratePolygonData();
+        }
+
+        private List<Node> CreateNodes(Vector positionSystem, int numOfNodesX, int numOfNodesY, int numOfNodesZ, float nodeDistance)
+        {
+            List<Node> tempNodes = new List<Node>();
+            for (int k = 0; k < numOfNodesZ; k++)
+            {
+                for (int i = 0; i < numOfNodesX; i++)
+                {
+                    for (int j = 0; j < numOfNodesY; j++)
+                    {
+                        Node tempNode = new Node(new Vector(positionSystem.X + i * nodeDistance, positionSystem.Y + j * nodeDistance, positionSystem.Z + k * nodeDistance), new Vector(0, 0, 0),
+                            new Vector(0, 0, 0));
+                        tempNodes.Add(tempNode);
+                    }
+                }
+            }
+            return tempNodes;
+        }
+
+        private List<FiniteElement> CreateFiniteElements(List<Node> listNodes, int numOfNodesX, int numOfNodesY,
+            int numOfNodesZ, float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+        {
+            List<FiniteElement> tempFiniteElements = new List<FiniteElement>();
+            for (int k = 0; k < numOfNodesZ; k++)
+            {
+                for (int i = 0; i < numOfNodesX; i++)
+                {
+                    for (int j = 0; j < numOfNodesY; j++)
+                    {
+                        if (i != numOfNodesX - 1 && j != numOfNodesY - 1 && k != numOfNodesZ - 1)
+                        {
+                            // Tworzenie Nodów sześcianu
+                            // DOLNA PLASZCZYZNA
+                            Node node1 = listNodes[i * numOfNodesY + j + k * numOfNodesX * numOfNodesY];
+                            Node node2 = listNodes[i * numOfNodesY + (j + 1) + k * numOfNodesX * numOfNodesY];
+                            Node node3 = listNodes[(i + 1) * numOfNodesY + j + k * numOfNodesX * numOfNodesY];
+                            Node node4 = listNodes[(i + 1) * numOfNodesY + (j + 1) + k * numOfNodesX * numOfNodesY];
+                            // GORNA PLASZCZYZNA
+                            Node node5 = listNodes[i * numOfNodesY + j + (k + 1) * numOfNodesX * numOfNodesY];
+                            Node node6 = listNodes[i * numOfNodesY + (j + 1) + (k + 1) * numOfNodesX * numOfNodesY];
+                            Node node7 = listNodes[(i + 1) * numOfNodesY + j + (k + 1) * numOfNodesX * numOfNodesY];
+                            Node node8 = listNodes[(i + 1) * numOfNodesY + (j + 1) + (k + 1) * numOfNodesX * numOfNodesY];
+
+                            // Tworzenie FirniteElementów sześcianu
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement = new TetrahedronFiniteElement(node1, node2, node3, node5,
+                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (k == 0 || i == 0 || j == 0)
+                            {
+                                tempTetrahedronFiniteElement.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement);
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement2 = new TetrahedronFiniteElement(node2, node3, node4, node6,
+                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (k == 0 || j == numOfNodesY - 1)
+                            {
+                                tempTetrahedronFiniteElement2.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement2);
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement3 = new TetrahedronFiniteElement(node2, node3, node5, node6,
+                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (i == 0)
+                            {
+                                tempTetrahedronFiniteElement3.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement3);
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement4 = new TetrahedronFiniteElement(
+                                node3, node5, node7, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (j == 0 || k == numOfNodesZ - 1 || i == numOfNodesX - 1)
+                            {
+                                tempTetrahedronFiniteElement4.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement4);
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement5 = new TetrahedronFiniteElement(
+                                node3, node4, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (j == numOfNodesY - 1 || i == numOfNodesX - 1)
+                            {
+                                tempTetrahedronFiniteElement5.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement5);
+
+                            TetrahedronFiniteElement tempTetrahedronFiniteElement6 = new TetrahedronFiniteElement(
+                                node3, node5, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                            if (k == numOfNodesZ - 1)
+                            {
+                                tempTetrahedronFiniteElement6.EdgeElement = true;
+                            }
+                            tempFiniteElements.Add(tempTetrahedronFiniteElement6);
+                        }
+                    }
+                }
+            }
+            return tempFiniteElements;
+        }
+
+        protected override List<PolygonData> GeneratePolygonData()
+        {
+            List<PolygonData> listPolygonData = new List<PolygonData>();
+            for (int k = 0; k < _numOfNodesZ; k++)
+            {
+                for (int i = 0; i < _numOfNodesX; i++)
+                {
+                    for (int j = 0; j < _numOfNodesY; j++)
+                    {
+                        if (i != _numOfNodesX - 1 && j != _numOfNodesY - 1 && k != _numOfNodesZ - 1)
+                        {
+                            int node1 = i * _numOfNodesY + j + k * _numOfNodesX * _numOfNodesY;
+                            int node2 = i * _numOfNodesY + (j + 1) + k * _numOfNodesX * _numOfNodesY;
+                            int node3 = (i + 1) * _numOfNodesY + j + k * _numOfNodesX * _numOfNodesY;
+                            int node4 = (i + 1) * _numOfNodesY + (j + 1) + k * _numOfNodesX * _numOfNodesY;
+                            // GORNA PLASZCZYZNA
+                            int node5 = i * _numOfNodesY + j + (k + 1) * _numOfNodesX * _numOfNodesY;
+                            int node6 = i * _numOfNodesY + (j + 1) + (k + 1) * _numOfNodesX * _numOfNodesY;
+                            int node7 = (i + 1) * _numOfNodesY + j + (k + 1) * _numOfNodesX * _numOfNodesY;
+                            int node8 = (i + 1) * _numOfNodesY + (j + 1) + (k + 1) * _numOfNodesX * _numOfNodesY;
+
+                            PolygonData polygonData1 = new PolygonData(node1, node2, node3);
+                            listPolygonData.Add(polygonData1);
+                            PolygonData polygonData112 = new PolygonData(node1, node2, node5);
+                            listPolygonData.Add(polygonData112);
+                            PolygonData polygonData3 = new PolygonData(node1, node3, node5);
+                            listPolygonData.Add(polygonData3);
+                            PolygonData polygonData23 = new PolygonData(node2, node3, node5);
+                            listPolygonData.Add(polygonData23);
+
+                            PolygonData polygonData24 = new PolygonData(node2, node3, node4);
+                            listPolygonData.Add(polygonData24);
+                            PolygonData polygonData25 = new PolygonData(node2, node3, node6);
+                            listPolygonData.Add(polygonData25);
+                            PolygonData polygonData26 = new PolygonData(node2, node4, node6);
+                            listPolygonData.Add(polygonData26);
+                            PolygonData polygonData27 = new PolygonData(node3, node4, node6);
+                            listPolygonData.Add(polygonData27);
+
+                            PolygonData polygonData28 = new PolygonData(node2, node3, node5);
+                            listPolygonData.Add(polygonData28);
+                            PolygonData polygonData29 = new PolygonData(node2, node3, node6);
+                            listPolygonData.Add(polygonData29);
+                            PolygonData polygonData30 = new PolygonData(node2, node5, node6);
+                            listPolygonData.Add(polygonData30);
+                            PolygonData polygonData31 = new PolygonData(node3, node5, node6);
+                            listPolygonData.Add(polygonData31);
+
+                            PolygonData polygonData32 = new PolygonData(node3, node5, node7);
+                            listPolygonData.Add(polygonData32);
+                            PolygonData polygonData33 = new PolygonData(node3, node5, node8);
+                            listPolygonData.Add(polygonData33);
+                            PolygonData polygonData34 = new PolygonData(node3, node7, node8);
+                            listPolygonData.Add(polygonData34);
+                            PolygonData polygonData35 = new PolygonData(node5, node7, node8);
+                            listPolygonData.Add(polygonData35);
+
+                            PolygonData polygonData36 = new PolygonData(node3, node4, node6);
+                            listPolygonData.Add(polygonData36);
+                            PolygonData polygonData37 = new PolygonData(node3, node4, node8);
+                            listPolygonData.Add(polygonData37);
+                            PolygonData polygonData38 = new PolygonData(node3, node6, node8);
+                            listPolygonData.Add(polygonData38);
+                            PolygonData polygonData39 = new PolygonData(node4, node6, node8);
+                            listPolygonData.Add(polygonData39);
+
+                            PolygonData polygonData40 = new PolygonData(node3, node5, node6);
+                            listPolygonData.Add(polygonData40);
+                            PolygonData polygonData41 = new PolygonData(node3, node5, node8);
+                            listPolygonData.Add(polygonData41);
+                            PolygonData polygonData42 = new PolygonData(node3, node6, node8);
+                            listPolygonData.Add(polygonData42);
+                            PolygonData polygonData43 = new PolygonData(node5, node6, node8);
+                            listPolygonData.Add(polygonData43);
+                        }
+                    }
+                }
+            }
+            return listPolygonData;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Deforma.Domain
+{
+	public interface IForce
+	{
+		void AddEffect(Node node);
+	}
+}
