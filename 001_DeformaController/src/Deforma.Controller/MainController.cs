@@ -275,6 +275,9 @@ namespace Deforma.Controller
         private void Simulation2DTimer_Elapsed(
             object sender, ElapsedEventArgs e)
         {
+            //az előző lépés még fut: ez a lépés kimarad
+            if (!System.Threading.Monitor.TryEnter(sender))
+                return;
             try
             {
                 #region Mátril szimuláció
@@ -359,6 +362,10 @@ namespace Deforma.Controller
             catch (Exception)
             {
             }
+            finally
+            {
+                System.Threading.Monitor.Exit(sender);
+            }
         }
 
         private void Drawing2DTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -402,6 +409,9 @@ namespace Deforma.Controller
         private void Simulation3DTimer_Elapsed(
             object sender, ElapsedEventArgs e)
         {
+            //az előző lépés még fut: ez a lépés kimarad
+            if (!System.Threading.Monitor.TryEnter(sender))
+                return;
             try
             {
                 #region Mátril szimuláció
@@ -447,6 +457,10 @@ namespace Deforma.Controller
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(sender);
             }
         }
 

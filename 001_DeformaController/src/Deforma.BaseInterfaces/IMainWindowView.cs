@@ -1,0 +1,7 @@
+namespace Deforma.BaseInterfaces
+{
+    public interface IMainWindowView
+    {
+        OpenTK.GLControl GetGLControl();
+    }
+}
