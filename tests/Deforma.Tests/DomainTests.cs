@@ -57,7 +57,7 @@ namespace Deforma.Tests
         }
 
         [Fact]
-        public void TetrahedronSystemPlacesNodesAndSplitsTheCubeIntoSixTetrahedraWithTheirFaces()
+        public void TetrahedronSystemPlacesNodesSplitsTheCubeIntoSixTetrahedraWithTheirFacesAndMarksEdgeElements()
         {
             TetrahedronFiniteElementSystem system = new TetrahedronFiniteElementSystem(new Vector(1, 2, 3), 2, 2, 2, 10, 100, 0.1f, 0.1f, 1);
 
@@ -76,6 +76,14 @@ namespace Deforma.Tests
                 { new[] { t[0], t[1], t[2] }, new[] { t[0], t[1], t[3] }, new[] { t[0], t[2], t[3] }, new[] { t[1], t[2], t[3] } })
                 .ToArray();
             Assert.Equal(faces, system.ListPolygonData.Select(Corners).ToArray());
+
+            // an edge element has three nodes on one face of the grid, here 0 or 2 on an axis
+            TetrahedronFiniteElementSystem grid = new TetrahedronFiniteElementSystem(new Vector(0, 0, 0), 3, 3, 3, 1, 100, 0.1f, 0.1f, 1);
+            Func<Vector, float>[] axes = { v => v.X, v => v.Y, v => v.Z };
+            Assert.Equal(
+                grid.SystemElements.Select(element => axes.Any(axis => new[] { 0f, 2f }.Any(side =>
+                    element.Nodes.Count(node => axis(node.Position) == side) == 3))).ToArray(),
+                grid.SystemElements.Select(element => element.EdgeElement).ToArray());
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace Deforma.Domain
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement2 = new TetrahedronFiniteElement(node2, node3, node4, node6,
                                 stiffnesFactor, elasticity, dampingFactor, elementMass);
-                            if (k == 0 || j == numOfNodesY - 1)
+                            if (k == 0 || j == numOfNodesY - 2)
                             {
                                 tempTetrahedronFiniteElement2.EdgeElement = true;
                             }
@@ -90,7 +90,7 @@ namespace Deforma.Domain
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement4 = new TetrahedronFiniteElement(
                                 node3, node5, node7, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
-                            if (j == 0 || k == numOfNodesZ - 1 || i == numOfNodesX - 1)
+                            if (j == 0 || k == numOfNodesZ - 2 || i == numOfNodesX - 2)
                             {
                                 tempTetrahedronFiniteElement4.EdgeElement = true;
                             }
@@ -98,7 +98,7 @@ namespace Deforma.Domain
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement5 = new TetrahedronFiniteElement(
                                 node3, node4, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
-                            if (j == numOfNodesY - 1 || i == numOfNodesX - 1)
+                            if (j == numOfNodesY - 2 || i == numOfNodesX - 2)
                             {
                                 tempTetrahedronFiniteElement5.EdgeElement = true;
                             }
@@ -106,7 +106,7 @@ namespace Deforma.Domain
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement6 = new TetrahedronFiniteElement(
                                 node3, node5, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
-                            if (k == numOfNodesZ - 1)
+                            if (k == numOfNodesZ - 2)
                             {
                                 tempTetrahedronFiniteElement6.EdgeElement = true;
                             }
