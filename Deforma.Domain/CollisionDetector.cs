@@ -2,7 +2,7 @@ namespace Deforma.Domain
 {
     public class CollisionDetector
     {
-        public static bool DetectCollisionWithSimpleObjec2D(SimpleObject simpleObject, Node node, float timeInterval)
+        public static bool DetectCollisionWithSimpleObject2D(SimpleObject simpleObject, Node node, float timeInterval)
         {
             Vector deltaPosition = Vector.AddVector(Vector.ScalarMultiplication(node.Speed, timeInterval),
                 Vector.ScalarMultiplication(Vector.ScalarMultiplication(node.Acceleration, timeInterval), timeInterval));

@@ -8,10 +8,10 @@ namespace Deforma.Domain
         private int _numOfNodesY;
 
         public RectangleFiniteElementSystem(Vector positionSystem, int numOfNodesX, int numOfNodesY, float nodeDistance,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             SystemNodes = CreateNodes(positionSystem, numOfNodesX, numOfNodesY, nodeDistance);
-            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, stiffnesFactor, elasticity, 
+            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, stiffnessFactor, elasticity, 
                 dampingFactor, elementMass);
             _numOfNodesX = numOfNodesX;
             _numOfNodesY = numOfNodesY;
@@ -34,7 +34,7 @@ namespace Deforma.Domain
         }
 
         private List<FiniteElement> CreateFiniteElements(List<Node> listNodes, int numOfNodesX, int numOfNodesY,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             List<FiniteElement> tempFiniteElements = new List<FiniteElement>();
             for (int i = 0; i < numOfNodesX; i++)
@@ -47,7 +47,7 @@ namespace Deforma.Domain
                                 new RectangleFiniteElement(listNodes[i * numOfNodesY + j],
                                     listNodes[i * numOfNodesY + j + 1],
                                     listNodes[(i + 1) * numOfNodesY + j], listNodes[(i + 1) * numOfNodesY + j + 1], 
-                                    stiffnesFactor, elasticity, dampingFactor,
+                                    stiffnessFactor, elasticity, dampingFactor,
                                     elementMass);
                         tempFiniteElements.Add(tempFiniteElement);
                     }

@@ -9,10 +9,10 @@ namespace Deforma.Domain
         private int _numOfNodesZ;
 
         public TetrahedronFiniteElementSystem(Vector positionSystem, int numOfNodesX, int numOfNodesY, int numOfNodesZ, float nodeDistance,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             SystemNodes = CreateNodes(positionSystem, numOfNodesX, numOfNodesY, numOfNodesZ, nodeDistance);
-            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, numOfNodesZ, stiffnesFactor, elasticity,
+            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, numOfNodesZ, stiffnessFactor, elasticity,
                 dampingFactor, elementMass);
             _numOfNodesX = numOfNodesX;
             _numOfNodesY = numOfNodesY;
@@ -39,7 +39,7 @@ namespace Deforma.Domain
         }
 
         private List<FiniteElement> CreateFiniteElements(List<Node> listNodes, int numOfNodesX, int numOfNodesY,
-            int numOfNodesZ, float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            int numOfNodesZ, float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             List<FiniteElement> tempFiniteElements = new List<FiniteElement>();
             for (int k = 0; k < numOfNodesZ; k++)
@@ -65,7 +65,7 @@ namespace Deforma.Domain
                             // Tworzenie FirniteElementów sześcianu
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement = new TetrahedronFiniteElement(node1, node2, node3, node5,
-                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (k == 0 || i == 0 || j == 0)
                             {
                                 tempTetrahedronFiniteElement.EdgeElement = true;
@@ -73,7 +73,7 @@ namespace Deforma.Domain
                             tempFiniteElements.Add(tempTetrahedronFiniteElement);
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement2 = new TetrahedronFiniteElement(node2, node3, node4, node6,
-                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (k == 0 || j == numOfNodesY - 2)
                             {
                                 tempTetrahedronFiniteElement2.EdgeElement = true;
@@ -81,7 +81,7 @@ namespace Deforma.Domain
                             tempFiniteElements.Add(tempTetrahedronFiniteElement2);
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement3 = new TetrahedronFiniteElement(node2, node3, node5, node6,
-                                stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (i == 0)
                             {
                                 tempTetrahedronFiniteElement3.EdgeElement = true;
@@ -89,7 +89,7 @@ namespace Deforma.Domain
                             tempFiniteElements.Add(tempTetrahedronFiniteElement3);
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement4 = new TetrahedronFiniteElement(
-                                node3, node5, node7, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                node3, node5, node7, node8, stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (j == 0 || k == numOfNodesZ - 2 || i == numOfNodesX - 2)
                             {
                                 tempTetrahedronFiniteElement4.EdgeElement = true;
@@ -97,7 +97,7 @@ namespace Deforma.Domain
                             tempFiniteElements.Add(tempTetrahedronFiniteElement4);
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement5 = new TetrahedronFiniteElement(
-                                node3, node4, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                node3, node4, node6, node8, stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (j == numOfNodesY - 2 || i == numOfNodesX - 2)
                             {
                                 tempTetrahedronFiniteElement5.EdgeElement = true;
@@ -105,7 +105,7 @@ namespace Deforma.Domain
                             tempFiniteElements.Add(tempTetrahedronFiniteElement5);
 
                             TetrahedronFiniteElement tempTetrahedronFiniteElement6 = new TetrahedronFiniteElement(
-                                node3, node5, node6, node8, stiffnesFactor, elasticity, dampingFactor, elementMass);
+                                node3, node5, node6, node8, stiffnessFactor, elasticity, dampingFactor, elementMass);
                             if (k == numOfNodesZ - 2)
                             {
                                 tempTetrahedronFiniteElement6.EdgeElement = true;

@@ -8,10 +8,10 @@ namespace Deforma.Domain
         private int _numOfNodesY;
 
         public TriangleFiniteElementSystem(Vector positionSystem, int numOfNodesX, int numOfNodesY, float nodeDistance,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             SystemNodes = CreateNodes(positionSystem, numOfNodesX, numOfNodesY, nodeDistance);
-            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, stiffnesFactor, elasticity, 
+            SystemElements = CreateFiniteElements(SystemNodes, numOfNodesX, numOfNodesY, stiffnessFactor, elasticity, 
                 dampingFactor, elementMass);
             _numOfNodesX = numOfNodesX;
             _numOfNodesY = numOfNodesY;
@@ -34,7 +34,7 @@ namespace Deforma.Domain
         }
 
         private List<FiniteElement> CreateFiniteElements(List<Node> listNodes, int numOfNodesX, int numOfNodesY,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass)
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass)
         {
             List<FiniteElement> tempFiniteElements = new List<FiniteElement>();
             for (int i = 0; i < numOfNodesX; i++)
@@ -48,7 +48,7 @@ namespace Deforma.Domain
                             TriangleFiniteElement tempFiniteElement =
                                 new TriangleFiniteElement(listNodes[i * numOfNodesY + j],
                                     listNodes[i * numOfNodesY + j + 1],
-                                    listNodes[(i + 1) * numOfNodesY + j], stiffnesFactor, elasticity, dampingFactor,
+                                    listNodes[(i + 1) * numOfNodesY + j], stiffnessFactor, elasticity, dampingFactor,
                                     elementMass);
                             tempFiniteElements.Add(tempFiniteElement);
                         }
@@ -57,7 +57,7 @@ namespace Deforma.Domain
                             TriangleFiniteElement tempFiniteElement =
                                 new TriangleFiniteElement(listNodes[i * numOfNodesY + j],
                                     listNodes[i * numOfNodesY + j + 1],
-                                    listNodes[(i - 1) * numOfNodesY + j + 1], stiffnesFactor, elasticity, dampingFactor,
+                                    listNodes[(i - 1) * numOfNodesY + j + 1], stiffnessFactor, elasticity, dampingFactor,
                                     elementMass);
                             tempFiniteElements.Add(tempFiniteElement);
                         }

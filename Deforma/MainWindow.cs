@@ -32,7 +32,7 @@ namespace Deforma
                 positionZ = AddInput("Position Z", 0, 1);
             NumericUpDown numOfNodesX = AddInput("Nodes X", 8, 0), numOfNodesY = AddInput("Nodes Y", 6, 0),
                 numOfNodesZ = AddInput("Nodes Z", 4, 0);
-            NumericUpDown nodeDistance = AddInput("Node distance", 20, 1), stiffnesFactor = AddInput("Stiffness", 100, 1),
+            NumericUpDown nodeDistance = AddInput("Node distance", 20, 1), stiffnessFactor = AddInput("Stiffness", 100, 1),
                 elasticity = AddInput("Elasticity", 0.01m, 2);
             NumericUpDown dampingFactor = AddInput("Damping", 0.1m, 2), elementMass = AddInput("Element mass", 1, 2),
                 g = AddInput("g", 9.81m, 2);
@@ -46,21 +46,21 @@ namespace Deforma
 
             AddButton("Add rectangle", () => controller.AddRectangleFES(
                 (float)positionX.Value, (float)positionY.Value, (int)numOfNodesX.Value, (int)numOfNodesY.Value,
-                (float)nodeDistance.Value, (float)stiffnesFactor.Value, (float)elasticity.Value,
+                (float)nodeDistance.Value, (float)stiffnessFactor.Value, (float)elasticity.Value,
                 (float)dampingFactor.Value, (float)elementMass.Value));
             AddButton("Add triangle", () => controller.AddTriangleFES(
                 (float)positionX.Value, (float)positionY.Value, (int)numOfNodesX.Value, (int)numOfNodesY.Value,
-                (float)nodeDistance.Value, (float)stiffnesFactor.Value, (float)elasticity.Value,
+                (float)nodeDistance.Value, (float)stiffnessFactor.Value, (float)elasticity.Value,
                 (float)dampingFactor.Value, (float)elementMass.Value));
             AddButton("Add tetrahedron", () => controller.AddTetrahedronFES(
                 (float)positionX.Value, (float)positionY.Value, (float)positionZ.Value,
                 (int)numOfNodesX.Value, (int)numOfNodesY.Value, (int)numOfNodesZ.Value,
-                (float)nodeDistance.Value, (float)stiffnesFactor.Value, (float)elasticity.Value,
+                (float)nodeDistance.Value, (float)stiffnessFactor.Value, (float)elasticity.Value,
                 (float)dampingFactor.Value, (float)elementMass.Value));
             AddButton("Add obstacle", () => controller.AddSimpleObject(
                 (float)objectX.Value, (float)objectY.Value, (float)objectZ.Value,
                 (float)sizeX.Value, (float)sizeY.Value, (float)sizeZ.Value));
-            AddButton("Add gravity", () => controller.AddGravitiy((float)g.Value));
+            AddButton("Add gravity", () => controller.AddGravity((float)g.Value));
             AddButton("Remove rectangles", controller.RemoveAllRectangleFES);
             AddButton("Remove triangles", controller.RemoveAllTriangleFES);
             AddButton("Remove tetrahedra", controller.RemoveAllTetraFES);

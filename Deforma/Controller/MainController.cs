@@ -120,35 +120,35 @@ namespace Deforma.Controller
         public void AddRectangleFES(
             float positionX, float positionY,
             int numOfNodesX, int numOfNodesY, float nodeDistance,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass
             )
         {
             ListRectangleFES.Add(
                 new RectangleFiniteElementSystem(
                 new Vector(positionX, positionY, 0.0f),
                 numOfNodesX, numOfNodesY, nodeDistance,
-                stiffnesFactor, elasticity, dampingFactor, elementMass)
+                stiffnessFactor, elasticity, dampingFactor, elementMass)
                 );
         }
 
         public void AddTriangleFES(
             float positionX, float positionY,
             int numOfNodesX, int numOfNodesY, float nodeDistance,
-            float stiffnesFactor, float elasticity, float dampingFactor, float elementMass
+            float stiffnessFactor, float elasticity, float dampingFactor, float elementMass
             )
         {
             ListTriangleFES.Add(
                 new TriangleFiniteElementSystem(
                 new Vector(positionX, positionY, 0.0f),
                 numOfNodesX, numOfNodesY, nodeDistance,
-                stiffnesFactor, elasticity, dampingFactor, elementMass)
+                stiffnessFactor, elasticity, dampingFactor, elementMass)
                 );
         }
 
         public void AddTetrahedronFES(
             float positionX, float positionY, float positionZ,
             int numOfNodesX, int numOfNodesY, int numOfNodesZ,
-            float nodeDistance, float stiffnesFactor, float elasticity,
+            float nodeDistance, float stiffnessFactor, float elasticity,
             float dampingFactor, float elementMass
             )
         {
@@ -156,7 +156,7 @@ namespace Deforma.Controller
                 new TetrahedronFiniteElementSystem(
                 new Vector(positionX, positionY, positionZ),
                 numOfNodesX, numOfNodesY, numOfNodesZ, nodeDistance,
-                stiffnesFactor, elasticity, dampingFactor, elementMass)
+                stiffnessFactor, elasticity, dampingFactor, elementMass)
                 );
         }
 
@@ -172,7 +172,7 @@ namespace Deforma.Controller
                 );
         }
 
-        public void AddGravitiy(float g)
+        public void AddGravity(float g)
         {
             ListForces.Add(new Gravity(g));
         }
@@ -298,7 +298,7 @@ namespace Deforma.Controller
                         bool collide = false;
                         foreach (SimpleObject obj in ListSimpleObject)
                         {
-                            if (CollisionDetector.DetectCollisionWithSimpleObjec2D(
+                            if (CollisionDetector.DetectCollisionWithSimpleObject2D(
                                 obj, node, _simulationTimeStep))
                             {
                                 collide = true;
@@ -335,7 +335,7 @@ namespace Deforma.Controller
                         bool collide = false;
                         foreach (SimpleObject obj in ListSimpleObject)
                         {
-                            if (CollisionDetector.DetectCollisionWithSimpleObjec2D(
+                            if (CollisionDetector.DetectCollisionWithSimpleObject2D(
                                 obj, node, _simulationTimeStep))
                             {
                                 collide = true;

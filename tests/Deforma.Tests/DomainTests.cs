@@ -193,8 +193,8 @@ namespace Deforma.Tests
             Node leaving = new Node(new Vector(50, 1, 0), new Vector(0, -10, 0), new Vector(0, 0, 0));
 
             // 2D ignores Z: the box stands at Z 50..60, the nodes at 0
-            Assert.True(CollisionDetector.DetectCollisionWithSimpleObjec2D(box, falling, 0.5f));
-            Assert.False(CollisionDetector.DetectCollisionWithSimpleObjec2D(box, above, 0.5f));
+            Assert.True(CollisionDetector.DetectCollisionWithSimpleObject2D(box, falling, 0.5f));
+            Assert.False(CollisionDetector.DetectCollisionWithSimpleObject2D(box, above, 0.5f));
             Assert.True(CollisionDetector.DetectCollisionWithWorld2D(0, 100, 0, 100, leaving, 0.5f));
             Assert.False(CollisionDetector.DetectCollisionWithWorld2D(0, 100, 0, 100, above, 0.5f));
         }

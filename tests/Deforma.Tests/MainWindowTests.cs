@@ -112,7 +112,7 @@ namespace Deforma.Tests
             {
                 Assert.InRange(node.Position.X, 0, glControl.Width);
                 Assert.InRange(node.Position.Y, 0, glControl.Height);
-                Assert.False(CollisionDetector.DetectCollisionWithSimpleObjec2D(obstacle, node, 0));
+                Assert.False(CollisionDetector.DetectCollisionWithSimpleObject2D(obstacle, node, 0));
             }
             AssertStopsAndEmpties(system, "Stop 2D");
         }
