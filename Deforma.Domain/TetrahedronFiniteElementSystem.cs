@@ -139,59 +139,35 @@ namespace Deforma.Domain
                             int node7 = (i + 1) * _numOfNodesY + j + (k + 1) * _numOfNodesX * _numOfNodesY;
                             int node8 = (i + 1) * _numOfNodesY + (j + 1) + (k + 1) * _numOfNodesX * _numOfNodesY;
 
-                            PolygonData polygonData1 = new PolygonData(node1, node2, node3);
-                            listPolygonData.Add(polygonData1);
-                            PolygonData polygonData112 = new PolygonData(node1, node2, node5);
-                            listPolygonData.Add(polygonData112);
-                            PolygonData polygonData3 = new PolygonData(node1, node3, node5);
-                            listPolygonData.Add(polygonData3);
-                            PolygonData polygonData23 = new PolygonData(node2, node3, node5);
-                            listPolygonData.Add(polygonData23);
+                            listPolygonData.Add(new PolygonData(node1, node2, node3));
+                            listPolygonData.Add(new PolygonData(node1, node2, node5));
+                            listPolygonData.Add(new PolygonData(node1, node3, node5));
+                            listPolygonData.Add(new PolygonData(node2, node3, node5));
 
-                            PolygonData polygonData24 = new PolygonData(node2, node3, node4);
-                            listPolygonData.Add(polygonData24);
-                            PolygonData polygonData25 = new PolygonData(node2, node3, node6);
-                            listPolygonData.Add(polygonData25);
-                            PolygonData polygonData26 = new PolygonData(node2, node4, node6);
-                            listPolygonData.Add(polygonData26);
-                            PolygonData polygonData27 = new PolygonData(node3, node4, node6);
-                            listPolygonData.Add(polygonData27);
+                            listPolygonData.Add(new PolygonData(node2, node3, node4));
+                            listPolygonData.Add(new PolygonData(node2, node3, node6));
+                            listPolygonData.Add(new PolygonData(node2, node4, node6));
+                            listPolygonData.Add(new PolygonData(node3, node4, node6));
 
-                            PolygonData polygonData28 = new PolygonData(node2, node3, node5);
-                            listPolygonData.Add(polygonData28);
-                            PolygonData polygonData29 = new PolygonData(node2, node3, node6);
-                            listPolygonData.Add(polygonData29);
-                            PolygonData polygonData30 = new PolygonData(node2, node5, node6);
-                            listPolygonData.Add(polygonData30);
-                            PolygonData polygonData31 = new PolygonData(node3, node5, node6);
-                            listPolygonData.Add(polygonData31);
+                            listPolygonData.Add(new PolygonData(node2, node3, node5));
+                            listPolygonData.Add(new PolygonData(node2, node3, node6));
+                            listPolygonData.Add(new PolygonData(node2, node5, node6));
+                            listPolygonData.Add(new PolygonData(node3, node5, node6));
 
-                            PolygonData polygonData32 = new PolygonData(node3, node5, node7);
-                            listPolygonData.Add(polygonData32);
-                            PolygonData polygonData33 = new PolygonData(node3, node5, node8);
-                            listPolygonData.Add(polygonData33);
-                            PolygonData polygonData34 = new PolygonData(node3, node7, node8);
-                            listPolygonData.Add(polygonData34);
-                            PolygonData polygonData35 = new PolygonData(node5, node7, node8);
-                            listPolygonData.Add(polygonData35);
+                            listPolygonData.Add(new PolygonData(node3, node5, node7));
+                            listPolygonData.Add(new PolygonData(node3, node5, node8));
+                            listPolygonData.Add(new PolygonData(node3, node7, node8));
+                            listPolygonData.Add(new PolygonData(node5, node7, node8));
 
-                            PolygonData polygonData36 = new PolygonData(node3, node4, node6);
-                            listPolygonData.Add(polygonData36);
-                            PolygonData polygonData37 = new PolygonData(node3, node4, node8);
-                            listPolygonData.Add(polygonData37);
-                            PolygonData polygonData38 = new PolygonData(node3, node6, node8);
-                            listPolygonData.Add(polygonData38);
-                            PolygonData polygonData39 = new PolygonData(node4, node6, node8);
-                            listPolygonData.Add(polygonData39);
+                            listPolygonData.Add(new PolygonData(node3, node4, node6));
+                            listPolygonData.Add(new PolygonData(node3, node4, node8));
+                            listPolygonData.Add(new PolygonData(node3, node6, node8));
+                            listPolygonData.Add(new PolygonData(node4, node6, node8));
 
-                            PolygonData polygonData40 = new PolygonData(node3, node5, node6);
-                            listPolygonData.Add(polygonData40);
-                            PolygonData polygonData41 = new PolygonData(node3, node5, node8);
-                            listPolygonData.Add(polygonData41);
-                            PolygonData polygonData42 = new PolygonData(node3, node6, node8);
-                            listPolygonData.Add(polygonData42);
-                            PolygonData polygonData43 = new PolygonData(node5, node6, node8);
-                            listPolygonData.Add(polygonData43);
+                            listPolygonData.Add(new PolygonData(node3, node5, node6));
+                            listPolygonData.Add(new PolygonData(node3, node5, node8));
+                            listPolygonData.Add(new PolygonData(node3, node6, node8));
+                            listPolygonData.Add(new PolygonData(node5, node6, node8));
                         }
                     }
                 }

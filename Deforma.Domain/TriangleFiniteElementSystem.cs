@@ -78,15 +78,13 @@ namespace Deforma.Domain
                     {
                         if (i != _numOfNodesX - 1)
                         {
-                           PolygonData tempPolygonData = new PolygonData(i * _numOfNodesY + j, i * _numOfNodesY + j + 1, 
-                               (i + 1) * _numOfNodesY + j);
-                            listPolygonData.Add(tempPolygonData);
+                            listPolygonData.Add(new PolygonData(i * _numOfNodesY + j, i * _numOfNodesY + j + 1,
+                                (i + 1) * _numOfNodesY + j));
                         }
                         if (i != 0)
                         {
-                            PolygonData tempPolygonData = new PolygonData(i * _numOfNodesY + j, i * _numOfNodesY + j + 1,
-                                (i - 1) * _numOfNodesY + j + 1);
-                            listPolygonData.Add(tempPolygonData);
+                            listPolygonData.Add(new PolygonData(i * _numOfNodesY + j, i * _numOfNodesY + j + 1,
+                                (i - 1) * _numOfNodesY + j + 1));
                         }
                     }
                 }
